@@ -84,6 +84,8 @@ namespace TestBlToolKitConnection
                         })
                         .Where(_ => _.ATable_Entry.SomeField > 0)
                     .ToArray();
+                    foreach (var b in qq)
+                        Console.WriteLine(b.Id);
                 }
             }
             finally
