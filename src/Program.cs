@@ -37,10 +37,9 @@ namespace TestBlToolKitConnection
                     // null when no ATable row has a matching Id.
                     using (DbManager dbMgr = OpenConnect)
                     {
-                        var r = dbMgr
+                        return dbMgr
                             .GetTable<ATable>()
                             .FirstOrDefault(_ => _.Id == Id_ATable);
-                        return r;
                     }
                 }
             }
