@@ -74,7 +74,7 @@ namespace TestBlToolKitConnection
                 {
                     // The filter reads ATable_Entry, whose Association links Id_ATable to
                     // ATable.Id.
-                    var qq = dbMgr
+                    var bTables = dbMgr
                         .GetTable<BTable>()
                         .Select(_ => new BTable()
                         {
@@ -83,7 +83,7 @@ namespace TestBlToolKitConnection
                         })
                         .Where(_ => _.ATable_Entry.SomeField > 0)
                     .ToArray();
-                    foreach (var b in qq)
+                    foreach (var b in bTables)
                         Console.WriteLine(b.Id);
                 }
             }
