@@ -26,7 +26,7 @@ namespace TestBlToolKitConnection
             return ids;
         }
 
-        static object RunMain()
+        static string RunMain()
         {
             var output = new StringWriter();
             Console.SetOut(output);
